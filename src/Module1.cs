@@ -126,21 +126,61 @@ internal class Module1
 
 	/// <summary>
 	/// Walks every node and starts diffusion_path from each one whose int field at byte offset 852
-	/// is nonzero, passing that node as both start and current node.
+	/// is nonzero, passing that node as both start and current node; returns the number of nodes
+	/// whose walk came back to them, 0 when the network has no cycle.
 	/// </summary>
 	internal unsafe static int acyclic_check()
 	{
 		// level is shared with the path walk, so it is reset before each full check.
 		level = 0;
+		int cyclic = 0;
 		for (int node = 0; node < nnodes; node++)
 		{
 			if (*(int*)((byte*)(nw + node) + 852) != 0)
 			{
-				diffusion_path(node, node, nw);
+				cyclic += diffusion_path(node, node, nw);
 			}
 		}
-		// Always returns 0, whatever the walk found.
-		return 0;
+		return cyclic;
+	}
+
+
+	/// <summary>
+	/// Depth-first walk along the out-links from node; returns 1 once a link leads back to start,
+	/// else 0. The nodes entered since the walk began stay on dstack and are not entered again.
+	/// </summary>
+	internal unsafe static int diffusion_path(int start, int node, PN* net)
+	{
+		if (node == start)
+		{
+			ds_top = 0;
+		}
+		dstack.items[ds_top++] = node;
+		level++;
+		int found = 0;
+		for (int i = 0; i < net[node].nlinks && found == 0; i++)
+		{
+			int next = net[node].links[i];
+			if (next == start)
+			{
+				found = 1;
+				break;
+			}
+			int entered = 0;
+			for (int k = 0; k < ds_top; k++)
+			{
+				if (dstack.items[k] == next)
+				{
+					entered = 1;
+				}
+			}
+			if (entered == 0)
+			{
+				found = diffusion_path(start, next, net);
+			}
+		}
+		level--;
+		return found;
 	}
 
 
@@ -295,7 +335,7 @@ internal class Module1
 
 
 	[STAThread]
-	internal static int main(string[] args)
+	internal static int Main(string[] args)
 	{
 		// Both calls must come before any window is created; SetCompatibleTextRenderingDefault
 		// throws once one exists.
