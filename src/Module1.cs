@@ -15,7 +15,7 @@ internal class Module1
 	internal static int ds_top = 0;
 
 	[FixedAddressValueType]
-	internal static c.x dstack;
+	internal static STACK dstack;
 
 	[FixedAddressValueType]
 	internal static int level = 0;

@@ -33,13 +33,10 @@ internal unsafe struct PN
 	internal int* links;
 }
 
-namespace c
+/// <summary>
+/// The path walk's stack of node numbers, one int a node.
+/// </summary>
+internal unsafe struct STACK
 {
-	/// <summary>
-	/// The path walk's stack of node numbers, one int a node.
-	/// </summary>
-	internal unsafe struct x
-	{
-		internal fixed int items[100000];
-	}
+	internal fixed int items[100000];
 }
