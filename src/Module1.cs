@@ -125,9 +125,9 @@ internal class Module1
 
 
 	/// <summary>
-	/// Walks every node and starts diffusion_path from each one whose int field at byte offset 852
-	/// is nonzero, passing that node as both start and current node; returns the number of nodes
-	/// whose walk came back to them, 0 when the network has no cycle.
+	/// Walks every node and starts diffusion_path from each one that has out-links, passing that
+	/// node as both start and current node; returns the number of nodes whose walk came back to
+	/// them, 0 when the network has no cycle.
 	/// </summary>
 	internal unsafe static int acyclic_check()
 	{
@@ -136,7 +136,7 @@ internal class Module1
 		int cyclic = 0;
 		for (int node = 0; node < nnodes; node++)
 		{
-			if (*(int*)((byte*)(nw + node) + 852) != 0)
+			if (nw[node].nlinks != 0)
 			{
 				cyclic += diffusion_path(node, node, nw);
 			}
@@ -242,14 +242,14 @@ internal class Module1
 
 
 	/// <summary>
-	/// qsort-style comparator on the name at byte offset 808; positive when n1 sorts after n2.
+	/// qsort-style comparator on the node names; positive when n1 sorts after n2.
 	/// </summary>
 	internal unsafe static int compare_name(void* n1, void* n2)
 	{
 		// Chars are compared as signed 16-bit values; name_search compares the same way, so
 		// sorting and lookup agree.
-		short* name1 = (short*)((byte*)n1 + 808);
-		short* name2 = (short*)((byte*)n2 + 808);
+		short* name1 = (short*)((NODE*)n1)->name;
+		short* name2 = (short*)((NODE*)n2)->name;
 		for (int i = 0; ; i++)
 		{
 			if (name2[i] < name1[i])
@@ -269,12 +269,12 @@ internal class Module1
 
 
 	/// <summary>
-	/// Orders ascending by the int at byte offset 4.
+	/// Orders ascending by the node type.
 	/// </summary>
 	internal unsafe static int compare_type(void* n1, void* n2)
 	{
-		int type2 = *(int*)((byte*)n2 + 4);
-		int type1 = *(int*)((byte*)n1 + 4);
+		int type2 = ((NODE*)n2)->type;
+		int type1 = ((NODE*)n1)->type;
 		if (type2 < type1)
 		{
 			return 1;
@@ -290,7 +290,7 @@ internal class Module1
 	internal unsafe static int name_search(NODE* d, int num, char* str)
 	{
 		short* key = (short*)str;
-		short* firstName = (short*)((byte*)d + 808);
+		short* firstName = (short*)d->name;
 		int i = 0;
 		while (key[i] == firstName[i] && key[i] != 0)
 		{
@@ -306,7 +306,7 @@ internal class Module1
 		for (;;)
 		{
 			int middle = (high + low) / 2;
-			short* name = (short*)((byte*)(d + middle) + 808);
+			short* name = (short*)d[middle].name;
 			int k = 0;
 			while (key[k] == name[k] && key[k] != 0)
 			{
