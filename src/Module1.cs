@@ -2,9 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Security;
-using System.Security.Permissions;
-using System.Resources;
-using System.Runtime.ConstrainedExecution;
 using System.Windows.Forms;
 
 
