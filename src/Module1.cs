@@ -202,14 +202,12 @@ internal class Module1
 		// to read neighbours from str.
 		for (int i = 0; i < strLength; i++)
 		{
-			char lower = (char)towlower((ushort)str[i]);
-			text += Convert.ToString(lower);
+			text += (char)towlower((ushort)str[i]);
 		}
 		string pattern = "";
 		for (int i = 0; i < substrLength; i++)
 		{
-			char lower = (char)towlower((ushort)substr[i]);
-			pattern += Convert.ToString(lower);
+			pattern += (char)towlower((ushort)substr[i]);
 		}
 		int position = text.IndexOf(pattern, begin_at);
 		while (position != -1)
